@@ -4,7 +4,6 @@ using BepInEx.Configuration;
 using HarmonyLib;
 using Jotunn.Configs;
 using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 
@@ -85,7 +84,7 @@ internal class Plugin : BaseUnityPlugin
 
     private void OnDestroy()
     {
-        harmony?.UnpatchSelf();
+        harmony?.UnpatchAll(harmony.Id);
     }
 
     private void AddContent()

@@ -5,8 +5,6 @@ using HarmonyLib;
 namespace TalveBex
 {
     // На какие проценты увеличивает урон источник (эффект) — по группам атак.
-    internal enum DamageGroup { Melee, Ranged, Magic }
-
     internal static class DamageGroups
     {
         // источник (по хэшу его имени) → { группа: проценты }.

@@ -1,0 +1,28 @@
+// Stand-in for BepInEx (it can't be had here): the base class of every plugin.
+using System;
+using System.IO;
+using System.Reflection;
+using BepInEx.Configuration;
+using UnityEngine;
+
+namespace BepInEx
+{
+    /// <summary>A plugin component. Its constructor makes the plugin's own config file.</summary>
+    public abstract class BaseUnityPlugin : MonoBehaviour
+    {
+        public ConfigFile Config { get; }
+        public PluginInfo Info { get; }
+
+        protected BaseUnityPlugin()
+        {
+            var type = GetType();
+            var metadata = type.GetCustomAttribute<BepInPlugin>(false)
+                ?? throw new InvalidOperationException($"{type.FullName} has no [BepInPlugin] attribute.");
+            if (Paths.ConfigPath == null)
+                throw new InvalidOperationException("Paths.ConfigPath is not set; call Chainloader.Start first.");
+
+            Info = new PluginInfo { Metadata = metadata, Instance = this, Location = type.Assembly.Location };
+            Config = new ConfigFile(Path.Combine(Paths.ConfigPath, metadata.GUID + ".cfg"), false, metadata);
+        }
+    }
+}
