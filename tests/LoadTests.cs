@@ -13,7 +13,7 @@ using Xunit;
 
 namespace GarmeRo.Tests
 {
-    public class LoadTests
+    public class LoadTests : WorldTest
     {
         private const string Guid = "valbedex.valheim.armorsets";
 

@@ -18,6 +18,9 @@ namespace GarmeRo.Tests
 
         static World() => Host.Start(ConfigFolder);
 
+        // Boots the host on first use.
+        public static void Boot() { }
+
         public static ConfigFile Config => Chainloader.PluginInfos["valbedex.valheim.armorsets"].Instance.Config;
 
         public static ConfigEntry<T> Setting<T>(string section, string key) => (ConfigEntry<T>)Config[section, key];
@@ -67,5 +70,11 @@ namespace GarmeRo.Tests
             public Undo(Action undo) => this.undo = undo;
             public void Dispose() => undo();
         }
+    }
+
+    // Every test class starts from the booted host.
+    public abstract class WorldTest
+    {
+        protected WorldTest() => World.Boot();
     }
 }
