@@ -86,14 +86,5 @@ namespace UnityEngine
             if (go is null) return null;
             return go as T ?? (typeof(Component).IsAssignableFrom(typeof(T)) ? go.GetComponent<T>() : null);
         }
-
-        public string[] GetAllAssetNames() => m_Assets.Select(a => a.name).ToArray();
-
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects) foreach (var a in m_Assets) Destroy(a);
-            m_Assets.Clear();
-            m_Destroyed = true;
-        }
     }
 }

@@ -62,8 +62,6 @@ namespace UnityEngine
         public void SetTexture(int id, Texture value) => m_Textures[id] = value;
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public string[] GetTexturePropertyNames() => m_Textures.Keys.Select(Shader.IdToName).ToArray();
-        public Texture mainTexture { get => GetTexture(s_MainTex); set => SetTexture(s_MainTex, value); }
-        public Color color { get => GetColor(s_Color); set => SetColor(s_Color, value); }
     }
 
     public class Texture : Object
@@ -82,13 +80,9 @@ namespace UnityEngine
     public class Sprite : Object
     {
         [SerializeField] Texture2D m_Texture;
-        [SerializeField] Rect m_Rect;
-        [SerializeField] Vector2 m_Pivot;
         Sprite() { }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new() { m_Texture = texture, m_Rect = rect, m_Pivot = pivot };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new() { m_Texture = texture };
         public Texture2D texture => m_Texture;
-        public Rect rect => m_Rect;
-        public Vector2 pivot => m_Pivot; // as passed to Create
     }
 
     public class Mesh : Object
@@ -101,7 +95,6 @@ namespace UnityEngine
     {
         [SerializeField] Mesh m_Mesh;
         public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
-        public Mesh mesh { get => m_Mesh; set => m_Mesh = value; }
     }
 
     public class Renderer : Component
@@ -125,22 +118,6 @@ namespace UnityEngine
         internal virtual Mesh LocalMesh => GetComponent<MeshFilter>()?.sharedMesh;
 
         /// World-space box around the mesh bounds.
-        public Bounds bounds
-        {
-            get
-            {
-                var mesh = LocalMesh;
-                if (mesh is null) return new Bounds(transform.position, Vector3.zero);
-                Bounds lb = mesh.bounds, wb = new(transform.TransformPoint(lb.center), Vector3.zero);
-                for (int i = 0; i < 8; i++)
-                {
-                    var e = lb.extents;
-                    var corner = lb.center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
-                    wb.Encapsulate(transform.TransformPoint(corner));
-                }
-                return wb;
-            }
-        }
     }
 
     public class MeshRenderer : Renderer { }
@@ -152,15 +129,10 @@ namespace UnityEngine
         internal override Mesh LocalMesh => m_Mesh;
     }
 
-    public class ParticleSystemRenderer : Renderer { }
-
     public class Light : Behaviour
     {
-        [SerializeField] float m_Range = 10f, m_Intensity = 1f;
-        [SerializeField] Color m_Color = Color.white;
+        [SerializeField] float m_Range = 10f;
         public float range { get => m_Range; set => m_Range = value; }
-        public float intensity { get => m_Intensity; set => m_Intensity = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
     }
 
     public enum ParticleSystemScalingMode { Hierarchy, Local, Shape }
@@ -199,8 +171,6 @@ namespace UnityEngine
     {
         [SerializeField] LOD[] m_LODs = new LOD[0];
         public LOD[] GetLODs() => m_LODs.Select(l => new LOD(l.screenRelativeTransitionHeight, (Renderer[])l.renderers?.Clone())).ToArray();
-        public void SetLODs(LOD[] lods) => m_LODs = (LOD[])(lods ?? new LOD[0]).Clone();
-        public int lodCount => m_LODs.Length;
     }
 
     public class Collider : Component
@@ -208,8 +178,6 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
     }
-
-    public class BoxCollider : Collider { }
 
     public class Rigidbody : Component { }
 }

@@ -45,7 +45,6 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
         public int childCount => m_Children.Count;
-        public Transform GetChild(int index) => m_Children[index];
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
         /// Direct child by name ("a/b" walks down).
@@ -55,16 +54,6 @@ namespace UnityEngine
             foreach (var part in name.Split('/'))
                 if ((t = t.m_Children.Find(c => c.name == part)) is null) return null;
             return t;
-        }
-
-        public Transform root
-        {
-            get
-            {
-                var t = this;
-                while (t.m_Parent is not null) t = t.m_Parent;
-                return t;
-            }
         }
 
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
@@ -94,10 +83,6 @@ namespace UnityEngine
             var d = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
             return new Vector3(Div(d.x, m_LocalScale.x), Div(d.y, m_LocalScale.y), Div(d.z, m_LocalScale.z));
         }
-
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
     }
 
     public class RectTransform : Transform

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (it can't be had here): UnityEvent, the UI components (Selectable, Button, Image, Text) and TextMeshPro text.
+// Stand-in for the Unity engine (it can't be had here): UnityEvent, the UI components (Selectable, Button) and TextMeshPro text.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,8 +16,6 @@ namespace UnityEngine.Events
         List<UnityAction> Calls => m_Calls ??= new List<UnityAction>();
 
         public void AddListener(UnityAction call) => Calls.Add(call);
-        public void RemoveListener(UnityAction call) => Calls.Remove(call);
-        public void RemoveAllListeners() => Calls.Clear();
         public void Invoke()
         {
             foreach (var call in Calls.ToArray()) call?.Invoke();
@@ -41,20 +39,6 @@ namespace UnityEngine.UI
         /// A click is onClick.Invoke().
         public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
     }
-
-    public class Image : MonoBehaviour
-    {
-        [SerializeField] Sprite m_Sprite;
-        [SerializeField] Color m_Color = Color.white;
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
-    }
-
-    public class Text : MonoBehaviour
-    {
-        [SerializeField] string m_Text = "";
-        public string text { get => m_Text; set => m_Text = value; }
-    }
 }
 
 namespace TMPro
@@ -64,14 +48,12 @@ namespace TMPro
         [SerializeField] string m_text = "";
         [SerializeField] float m_fontSize = 36f, m_fontSizeMin = 18f, m_fontSizeMax = 72f;
         [SerializeField] bool m_enableAutoSizing;
-        [SerializeField] Color m_fontColor = Color.white;
 
         public string text { get => m_text; set => m_text = value; }
         public float fontSize { get => m_fontSize; set => m_fontSize = value; }
         public float fontSizeMin { get => m_fontSizeMin; set => m_fontSizeMin = value; }
         public float fontSizeMax { get => m_fontSizeMax; set => m_fontSizeMax = value; }
         public bool enableAutoSizing { get => m_enableAutoSizing; set => m_enableAutoSizing = value; }
-        public Color color { get => m_fontColor; set => m_fontColor = value; }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
