@@ -21,7 +21,7 @@ namespace BepInEx
             if (Paths.ConfigPath == null)
                 throw new InvalidOperationException("Paths.ConfigPath is not set; call Chainloader.Start first.");
 
-            Info = new PluginInfo { Metadata = metadata, Instance = this, Location = type.Assembly.Location };
+            Info = new PluginInfo { Metadata = metadata, Instance = this };
             Config = new ConfigFile(Path.Combine(Paths.ConfigPath, metadata.GUID + ".cfg"), false, metadata);
         }
     }

@@ -70,7 +70,6 @@ namespace Jotunn.Entities
         public abstract string Name { get; }
         public abstract string Help { get; }
         public virtual bool IsCheat => false;
-        public virtual bool IsNetwork => false;
         public abstract void Run(string[] args);
     }
 }

@@ -42,12 +42,9 @@ namespace Jotunn
 
     public static class Logger
     {
-        public static void LogDebug(object data) => Debug.Log(data);
         public static void LogInfo(object data) => Debug.Log(data);
-        public static void LogMessage(object data) => Debug.Log(data);
         public static void LogWarning(object data) => Debug.LogWarning(data);
         public static void LogError(object data) => Debug.LogError(data);
-        public static void LogFatal(object data) => Debug.LogError(data);
     }
 }
 

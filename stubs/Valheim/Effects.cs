@@ -43,9 +43,6 @@ public class HitData
             m_chop *= multiplier; m_pickaxe *= multiplier; m_fire *= multiplier; m_frost *= multiplier;
             m_lightning *= multiplier; m_poison *= multiplier; m_spirit *= multiplier;
         }
-
-        public float GetTotalDamage() =>
-            m_damage + m_blunt + m_slash + m_pierce + m_chop + m_pickaxe + m_fire + m_frost + m_lightning + m_poison + m_spirit;
     }
 
     public DamageTypes m_damage;

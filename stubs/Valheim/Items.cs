@@ -80,9 +80,6 @@ public class ItemDrop : MonoBehaviour
 public class Inventory
 {
     public List<ItemDrop.ItemData> m_inventory = new List<ItemDrop.ItemData>();
-    public Action m_onChanged;
-
-    public List<ItemDrop.ItemData> GetAllItems() => m_inventory;
 
     // Stacks onto a matching unequipped stack first, the rest as new items of quality 1.
     public ItemDrop.ItemData AddItem(GameObject prefab, int amount)
@@ -144,7 +141,8 @@ public class Inventory
         item.m_shared.m_name == name && (quality < 0 || item.m_quality == quality)
         && (!matchWorldLevel || item.m_worldLevel >= Game.m_worldLevel);
 
-    public void Changed(bool sort = false, bool updateWeight = false) => m_onChanged?.Invoke();
+    // Nothing here redraws the inventory, so a change needs no more.
+    public void Changed(bool sort = false, bool updateWeight = false) { }
 }
 
 public static class Utils

@@ -128,7 +128,6 @@ public class ZNetView : MonoBehaviour
 
     public bool IsValid() => m_zdo != null;
     public ZDO GetZDO() => m_zdo;
-    public bool IsOwner() => m_zdo != null && m_zdo.m_owner == LocalPeer;
     public void ClaimOwnership() { if (m_zdo != null) m_zdo.m_owner = LocalPeer; }
 }
 
