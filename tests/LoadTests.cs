@@ -46,8 +46,13 @@ namespace GarmeRo.Tests
                 bool adminOnly = entry.Description.Tags.OfType<ConfigurationManagerAttributes>().Any(a => a.IsAdminOnly);
                 Assert.Equal(!personal.Contains(definition.Key), adminOnly);
             }
+            Renderer stage = World.Prefab("piece_valbedex_leatherbench").GetComponent<WearNTear>().m_new.GetComponentInChildren<Renderer>(true);
             using (World.Set("0. Workbench", "Brightness", 5f))
+            {
                 Assert.Equal(1f, World.Setting<float>("0. Workbench", "Brightness").Value);
+                Assert.Equal(new Color(0.9f, 0.8f, 0.7f), stage.sharedMaterial.GetColor("_Color"));
+            }
+            Assert.Equal(new Color(0.9f * 0.6f, 0.8f * 0.6f, 0.7f * 0.6f), stage.sharedMaterial.GetColor("_Color"));
         }
 
         [Fact]
