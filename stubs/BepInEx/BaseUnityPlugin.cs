@@ -1,5 +1,4 @@
 // Stand-in for BepInEx (it can't be had here): the base class of every plugin.
-using System;
 using System.IO;
 using System.Reflection;
 using BepInEx.Configuration;
@@ -16,10 +15,7 @@ namespace BepInEx
         protected BaseUnityPlugin()
         {
             var type = GetType();
-            var metadata = type.GetCustomAttribute<BepInPlugin>(false)
-                ?? throw new InvalidOperationException($"{type.FullName} has no [BepInPlugin] attribute.");
-            if (Paths.ConfigPath == null)
-                throw new InvalidOperationException("Paths.ConfigPath is not set; call Chainloader.Start first.");
+            var metadata = type.GetCustomAttribute<BepInPlugin>(false);
 
             Info = new PluginInfo { Metadata = metadata, Instance = this };
             Config = new ConfigFile(Path.Combine(Paths.ConfigPath, metadata.GUID + ".cfg"), false, metadata);

@@ -35,11 +35,6 @@ namespace BepInEx.Bootstrap
                 {
                     var metadata = type.GetCustomAttribute<BepInPlugin>(false);
                     if (type.IsAbstract || metadata == null || !typeof(BaseUnityPlugin).IsAssignableFrom(type)) continue;
-                    if (PluginInfos.ContainsKey(metadata.GUID) || found.Any(c => c.Metadata.GUID == metadata.GUID))
-                    {
-                        Debug.LogWarning($"Skipping [{metadata.Name} {metadata.Version}]: a plugin with GUID {metadata.GUID} is already there");
-                        continue;
-                    }
                     found.Add(new Candidate { Type = type, Metadata = metadata,
                         Dependencies = type.GetCustomAttributes<BepInDependency>(false).ToArray() });
                 }

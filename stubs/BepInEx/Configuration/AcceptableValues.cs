@@ -24,8 +24,6 @@ namespace BepInEx.Configuration
 
         public AcceptableValueRange(T minValue, T maxValue) : base(typeof(T))
         {
-            if (minValue == null || maxValue == null) throw new ArgumentNullException(nameof(minValue));
-            if (minValue.CompareTo(maxValue) > 0) throw new ArgumentException("minValue must not be above maxValue");
             MinValue = minValue;
             MaxValue = maxValue;
         }
@@ -42,9 +40,6 @@ namespace BepInEx.Configuration
     /// <summary>Turns setting values into file text and back, invariant culture.</summary>
     internal static class TypeConverter
     {
-        public static bool CanConvert(Type type) => type.IsEnum || type == typeof(string) || type == typeof(bool)
-            || type == typeof(int) || type == typeof(long) || type == typeof(float) || type == typeof(double) || type == typeof(decimal);
-
         public static string Serialize(object value, Type type) => value switch
         {
             null => "",

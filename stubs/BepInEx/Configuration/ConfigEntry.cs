@@ -12,14 +12,9 @@ namespace BepInEx.Configuration
 
         public ConfigDefinition(string section, string key)
         {
-            Section = Check(section, nameof(section), "[]\n\r");
-            Key = Check(key, nameof(key), "=\n\r");
+            Section = section;
+            Key = key;
         }
-
-        // Names must survive a write and a read of the file.
-        private static string Check(string value, string name, string forbidden) =>
-            string.IsNullOrWhiteSpace(value) || value != value.Trim() || value.IndexOfAny(forbidden.ToCharArray()) >= 0
-                ? throw new ArgumentException($"Invalid config {name}: '{value}'", name) : value;
 
         public bool Equals(ConfigDefinition other) => other is not null && Section == other.Section && Key == other.Key;
         public override bool Equals(object obj) => Equals(obj as ConfigDefinition);

@@ -13,14 +13,12 @@ namespace BepInEx.Configuration
     {
         private readonly List<ConfigEntryBase> entries = new();
         private readonly Dictionary<ConfigDefinition, ConfigEntryBase> byDefinition = new();
-        // File values no entry is bound to; file order kept (only Bind removes, only Reload adds, after Clear).
+        // File values no entry is bound to, in file order; Bind takes them.
         private readonly Dictionary<ConfigDefinition, string> orphans = new();
-        private bool reloading;
 
         public string ConfigFilePath { get; }
         public bool SaveOnConfigSet { get; set; } = true;
         public BepInPlugin OwnerMetadata { get; }
-        public int Count => entries.Count;
 
         /// <summary>Raised (sender = this file) after any entry's value really changed.</summary>
         public event EventHandler<SettingChangedEventArgs> SettingChanged;
@@ -28,11 +26,10 @@ namespace BepInEx.Configuration
         public ConfigFile(string configPath, bool saveOnInit) : this(configPath, saveOnInit, null) { }
         public ConfigFile(string configPath, bool saveOnInit, BepInPlugin ownerMetadata)
         {
-            if (configPath == null) throw new ArgumentNullException(nameof(configPath));
             ConfigFilePath = Path.GetFullPath(configPath);
             OwnerMetadata = ownerMetadata;
             Directory.CreateDirectory(Path.GetDirectoryName(ConfigFilePath));
-            if (File.Exists(ConfigFilePath)) Reload();
+            foreach (var pair in ReadFile()) orphans[pair.Key] = pair.Value;
             if (saveOnInit) Save();
         }
 
@@ -42,16 +39,10 @@ namespace BepInEx.Configuration
         /// <summary>Returns the entry for section+key, making it on the first call from the file's value or the default.</summary>
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription = null)
         {
-            if (!TypeConverter.CanConvert(typeof(T)))
-                throw new ArgumentException("Config settings of type " + typeof(T).FullName + " are not supported");
             var definition = new ConfigDefinition(section, key);
-            if (byDefinition.TryGetValue(definition, out var existing))
-                return existing as ConfigEntry<T> ?? throw new InvalidOperationException(
-                    $"Setting {definition} is already bound with type {existing.SettingType.Name}");
+            if (byDefinition.TryGetValue(definition, out var existing)) return (ConfigEntry<T>)existing;
 
             var description = configDescription ?? ConfigDescription.Empty;
-            if (description.AcceptableValues != null && description.AcceptableValues.ValueType != typeof(T))
-                throw new ArgumentException($"AcceptableValues of {definition} are for {description.AcceptableValues.ValueType.Name}, not {typeof(T).Name}");
 
             T initial = defaultValue;
             if (orphans.TryGetValue(definition, out var text) && TypeConverter.TryParse(text, typeof(T), out var parsed))
@@ -69,27 +60,10 @@ namespace BepInEx.Configuration
             byDefinition.TryGetValue(new ConfigDefinition(section, key), out var entry)
                 ? entry : throw new KeyNotFoundException($"No setting {section}.{key} is bound");
 
-        public bool TryGetEntry<T>(string section, string key, out ConfigEntry<T> entry) =>
-            (entry = byDefinition.TryGetValue(new ConfigDefinition(section, key), out var e) ? e as ConfigEntry<T> : null) != null;
         public bool ContainsKey(ConfigDefinition key) => key != null && byDefinition.ContainsKey(key);
         public IEnumerator<KeyValuePair<ConfigDefinition, ConfigEntryBase>> GetEnumerator() =>
             entries.Select(e => new KeyValuePair<ConfigDefinition, ConfigEntryBase>(e.Definition, e)).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        /// <summary>Re-reads the file: bound entries take its values (raising events), the rest become orphans.</summary>
-        public void Reload()
-        {
-            var read = ReadFile();
-            orphans.Clear();
-            reloading = true;
-            try
-            {
-                foreach (var pair in read)
-                    if (byDefinition.TryGetValue(pair.Key, out var entry)) entry.SetSerializedValue(pair.Value);
-                    else orphans[pair.Key] = pair.Value;
-            }
-            finally { reloading = false; }
-        }
 
         /// <summary>Writes the header, then each section (by name) with its entries in bind order and its orphans.</summary>
         public void Save()
@@ -128,7 +102,7 @@ namespace BepInEx.Configuration
         }
 
         // Called by ConfigEntry<T>.Value after a real change, before the events.
-        internal void OnEntryChanged(ConfigEntryBase entry) { if (SaveOnConfigSet && !reloading) Save(); }
+        internal void OnEntryChanged(ConfigEntryBase entry) { if (SaveOnConfigSet) Save(); }
         internal void RaiseSettingChanged(ConfigEntryBase entry) =>
             SettingChanged?.Invoke(this, new SettingChangedEventArgs(entry));
 
@@ -145,9 +119,7 @@ namespace BepInEx.Configuration
                 if (line.StartsWith("[") && line.EndsWith("]")) { section = line.Substring(1, line.Length - 2).Trim(); continue; }
                 int eq = line.IndexOf('=');
                 if (eq < 0) continue;
-                ConfigDefinition definition;
-                try { definition = new ConfigDefinition(section, line.Substring(0, eq).Trim()); }
-                catch (ArgumentException) { continue; } // no section yet, or an empty key
+                var definition = new ConfigDefinition(section, line.Substring(0, eq).Trim());
                 result.Add(new KeyValuePair<ConfigDefinition, string>(definition, line.Substring(eq + 1).Trim()));
             }
             return result;
