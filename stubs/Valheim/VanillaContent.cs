@@ -96,8 +96,8 @@ public class VanillaContent
         recipe.name = "Recipe_" + f[1];
         recipe.m_item = Item(f[1]).GetComponent<ItemDrop>();
         recipe.m_craftingStation = Workbench().GetComponent<CraftingStation>();
-        recipe.m_minStationLevel = int.Parse(f[3]);
-        recipe.m_resources = Requirements(f[4]);
+        recipe.m_minStationLevel = int.Parse(f[2]);
+        recipe.m_resources = Requirements(f[3]);
         Recipes.Add(recipe);
     }
 
