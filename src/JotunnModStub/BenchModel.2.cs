@@ -162,6 +162,8 @@ namespace JotunnModStub
         private static void CopyEffects(GameObject prefab, GameObject model)
         {
             Transform root = prefab.transform;
+            // скопированные объекты: их дети уже пришли вместе с ними
+            List<Transform> copied = new List<Transform>();
             // Inactive objects are gathered here too, but ActiveInPrefab below drops any that are
             // switched off in the prefab.
             foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
@@ -177,8 +179,11 @@ namespace JotunnModStub
                     || src.GetComponentInChildren<Collider>(true) != null
                     || src.GetComponentInChildren<Rigidbody>(true) != null)
                     continue;
+                if (copied.Exists(c => t.IsChildOf(c)))
+                    continue;
 
                 appendEffect(t, src);
+                copied.Add(t);
             }
 
             void appendEffect(Transform t, GameObject src) {

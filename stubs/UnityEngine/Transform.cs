@@ -44,6 +44,14 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
+        /// True for the transform itself and for anything below parent.
+        public bool IsChildOf(Transform parent)
+        {
+            for (var t = this; t is not null; t = t.m_Parent)
+                if (ReferenceEquals(t, parent)) return true;
+            return false;
+        }
+
         public int childCount => m_Children.Count;
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
