@@ -114,10 +114,6 @@ namespace UnityEngine
             get => m_Materials.Length > 0 ? m_Materials[0] : null;
             set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
         }
-
-        internal virtual Mesh LocalMesh => GetComponent<MeshFilter>()?.sharedMesh;
-
-        /// World-space box around the mesh bounds.
     }
 
     public class MeshRenderer : Renderer { }
@@ -126,7 +122,6 @@ namespace UnityEngine
     {
         [SerializeField] Mesh m_Mesh;
         public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
-        internal override Mesh LocalMesh => m_Mesh;
     }
 
     public class Light : Behaviour

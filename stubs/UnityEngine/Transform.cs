@@ -24,8 +24,7 @@ namespace UnityEngine
         // Re-parents without sending messages; false when it would make a loop.
         internal bool Attach(Transform parent, bool worldPositionStays)
         {
-            for (var t = parent; t is not null; t = t.m_Parent)
-                if (ReferenceEquals(t, this)) { Debug.LogError("SetParent: a transform can't be parented under itself"); return false; }
+            if (parent is not null && parent.IsChildOf(this)) { Debug.LogError("SetParent: a transform can't be parented under itself"); return false; }
             if (ReferenceEquals(parent, m_Parent)) return true;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
