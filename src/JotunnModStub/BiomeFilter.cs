@@ -52,7 +52,7 @@ namespace JotunnModStub
         {
             // A station that is not this mod's counts as level 7, so every biome is open there.
             CraftingStation station = Player.m_localPlayer != null ? Player.m_localPlayer.GetCurrentCraftingStation() : null;
-            return StationLevel.IsOurs(station) ? StationLevel.Get(station) : 7;
+            return StationLevel.IsOurs(station) ? StationLevel.Get(station) : StationLevel.MaxLevel;
         }
 
         // Биом открыт, если не дальше уровня, до которого верстак доведён.
@@ -206,7 +206,7 @@ namespace JotunnModStub
             RectTransform parent = (RectTransform)__instance.m_tabUpgrade.transform;
             InventoryGui gui = __instance;
             Prev = MakeButton(gui, parent, "ValbedexBiomePrev", () => { BiomeFilter.Prev(); gui.UpdateCraftingPanel(true); });
-            PlaceInTabRow(Prev, 8f);
+            PlaceInTabRow(Prev, Gap);
             Next = MakeButton(gui, parent, "ValbedexBiomeNext", () => { BiomeFilter.Next(); gui.UpdateCraftingPanel(true); });
             PlaceInTabRow(Next, 142f);
 

@@ -38,7 +38,7 @@ namespace JotunnModStub
             var recipe = new RecipeConfig();
             recipe.Name = "Recipe_" + prefabName;
             recipe.Item = prefabName;
-            recipe.CraftingStation = "piece_valbedex_leatherbench";
+            recipe.CraftingStation = Table.PrefabName;
             recipe.MinStationLevel = level;
             // Apply overwrites this list. It stays only when Apply skips the entry.
             recipe.AddRequirement("Wood", 1);

@@ -18,7 +18,7 @@ namespace JotunnModStub
         {
             List<Piece.Requirement> result = new List<Piece.Requirement>();
             // Returns an empty list outside levels 2–7 or before ObjectDB is loaded.
-            if (ObjectDB.instance == null || targetLevel < 2 || targetLevel > 7) return result;
+            if (ObjectDB.instance == null || targetLevel < 2 || targetLevel > StationLevel.MaxLevel) return result;
 
             Recipes.AddItems(result, ValbedexUtils.ParseRecipe(ModConfig.UpgradeCost[targetLevel].Value), 1);
             return result;
@@ -45,8 +45,7 @@ namespace JotunnModStub
         public static void TryUpgrade(Player player, CraftingStation station)
         {
             int current = StationLevel.Get(station);
-            // 7 is the top level.
-            if (current >= 7) return;
+            if (current >= StationLevel.MaxLevel) return;
             int next = current + 1;
 
             // если рецепт в конфиге задан, но ни один предмет не распознан — не улучшаем
@@ -80,7 +79,7 @@ namespace JotunnModStub
             ZNetView nview = station.m_nview;
             // Ownership is claimed before the write, so this client is the one setting the level.
             nview.ClaimOwnership();
-            nview.GetZDO().Set("valbedex_level", next);
+            nview.GetZDO().Set(StationLevel.ZdoKey, next);
             // запоминаем станцию как известную игроку
             player.AddKnownStation(station);
             player.Message(MessageHud.MessageType.Center,
