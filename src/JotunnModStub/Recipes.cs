@@ -79,8 +79,8 @@ namespace JotunnModStub
                 }
                 else
                 {
-                    Recipe vanilrecipe = Find(entry.Vanilla);
-                    if (vanilrecipe == null || vanilrecipe.m_resources == null)
+                    Recipe vanillaRecipe = Find(entry.Vanilla);
+                    if (vanillaRecipe == null || vanillaRecipe.m_resources == null)
                     {
                         Jotunn.Logger.LogWarning("Не нашёл ванильный рецепт " + entry.Vanilla);
                         continue;
@@ -90,8 +90,8 @@ namespace JotunnModStub
                         if (ModConfig.CraftFromVanilla.Value)
                         {
                             // ванильная вещь сама идёт в рецепт, её ресурсы остаются только на улучшение
-                            list.Add(new Piece.Requirement { m_resItem = vanilrecipe.m_item, m_amount = 1, m_amountPerLevel = 0 });
-                            foreach (Piece.Requirement req in vanilrecipe.m_resources)
+                            list.Add(new Piece.Requirement { m_resItem = vanillaRecipe.m_item, m_amount = 1, m_amountPerLevel = 0 });
+                            foreach (Piece.Requirement req in vanillaRecipe.m_resources)
                             {
                                 Piece.Requirement copy = Copy(req);
                                 // An amount of zero keeps only m_amountPerLevel, so these
@@ -102,7 +102,7 @@ namespace JotunnModStub
                         }
                         else
                         {
-                            foreach (Piece.Requirement req in vanilrecipe.m_resources) list.Add(Copy(req));
+                            foreach (Piece.Requirement req in vanillaRecipe.m_resources) list.Add(Copy(req));
                         }
 
                         // 'extra' добавляется к ванильному рецепту

@@ -30,11 +30,10 @@ namespace JotunnModStub
             string tableName = ModConfig.TableName.Value?.Trim();
             // по умолчанию название — ключ перевода, а не готовый текст
             StationName = string.IsNullOrEmpty(tableName) ? "$valbedex_table" : tableName;
-            string name = StationName;
 
             PieceConfig config = new PieceConfig
             {
-                Name = name,
+                Name = StationName,
                 Description = "$valbedex_table_desc",
                 PieceTable = "Hammer",
                 Category = "Crafting",
@@ -50,7 +49,7 @@ namespace JotunnModStub
             if (station != null)
             {
                 // Apply finds placed benches by this name, so it must equal StationName.
-                station.m_name = name;
+                station.m_name = StationName;
                 station.m_craftRequireRoof = ModConfig.RequireRoof.Value;
                 station.m_craftRequireFire = ModConfig.RequireFire.Value;
                 // Lists only the recipes that name this station.

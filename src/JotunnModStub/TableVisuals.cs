@@ -182,11 +182,12 @@ namespace JotunnModStub
                 if (copied.Exists(c => t.IsChildOf(c)))
                     continue;
 
-                appendEffect(t, src);
+                AppendEffect(t, src);
                 copied.Add(t);
             }
 
-            void appendEffect(Transform t, GameObject src) {
+            void AppendEffect(Transform t, GameObject src)
+            {
                 GameObject effect = Object.Instantiate(src, model.transform, false);
                 effect.name = t.name;
                 effect.transform.localPosition = root.InverseTransformPoint(t.position);
