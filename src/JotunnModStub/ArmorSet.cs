@@ -28,10 +28,10 @@ namespace JotunnModStub
             return string.IsNullOrEmpty(IconFolder) ? name : IconFolder + "/" + name;
         }
 
-        public ConfigEntry<float> CfgBonus;   // множитель бонуса комплекта
-        public ConfigEntry<float> CfgSpeed;   // множитель бонуса скорости
-        public ConfigEntry<string> CfgExtra;  // дополнительный бонус
-        public ConfigEntry<string> CfgHelmet; // рецепт: "Предмет:кол-во;..."
+        public ConfigEntry<float> CfgBonus;   // величина бонуса комплекта
+        public ConfigEntry<float> CfgSpeed;   // скорость в процентах; у «Выносливости» — расход при беге
+        public ConfigEntry<string> CfgExtra;  // ресурсы сверх ванильного рецепта
+        public ConfigEntry<string> CfgHelmet; // свой рецепт: "Предмет:кол-во, ..."
         public ConfigEntry<string> CfgChest;
         public ConfigEntry<string> CfgLegs;
 

@@ -18,7 +18,7 @@ namespace JotunnModStub
         public string Role;
         public string Vanilla;
         public string IconFolder;   // папка в бандле, пусто — стандартная
-        public float Damage;  // множитель урона роли
+        public float Damage;  // прибавка к урону роли в процентах
         public float Extra;   // вторая характеристика роли
         public float MaxEitr;
         public float ItemEitrRegen;
