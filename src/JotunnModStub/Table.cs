@@ -48,7 +48,7 @@ namespace JotunnModStub
             CraftingStation station = piece.PiecePrefab.GetComponent<CraftingStation>();
             if (station != null)
             {
-                // Apply finds placed benches by this name, so it must equal StationName.
+                // Apply finds placed benches by this name.
                 station.m_name = StationName;
                 station.m_craftRequireRoof = ModConfig.RequireRoof.Value;
                 station.m_craftRequireFire = ModConfig.RequireFire.Value;
